@@ -25,6 +25,37 @@ namespace EnvDTE
         Window MainWindow { get; }
     }
 
+    /// <summary>
+    /// The automation object as the IDE hands it out; its members are those of _DTE.
+    /// </summary>
+    [ComImport]
+    [Guid("04A72314-32E9-48E2-9B87-A63603454F3E")]
+    [TypeIdentifier]
+    public interface DTE : _DTE
+    {
+    }
+
+    /// <summary>
+    /// A project of the solution. Kind tells Visual C++ projects apart, and Object is then their
+    /// VCProject.
+    /// </summary>
+    [ComImport]
+    [Guid("866311E6-C887-4143-9833-645F5B93F6F1")]
+    [TypeIdentifier]
+    [DefaultMember("Name")]
+    public interface Project
+    {
+        // 201
+        [DispId(201)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        String Kind { get; }
+
+        // 205
+        [DispId(205)]
+        [return: MarshalAs(UnmanagedType.IDispatch)]
+        object Object { get; }
+    }
+
 
     /// <summary>
     /// Collection of projects in the open solution, enumerated through its DISPID_NEWENUM member.
@@ -90,6 +121,16 @@ namespace EnvDTE
         [DispId(41)]
         [return: MarshalAs(UnmanagedType.Interface)]
         Projects Projects { get; }
+    }
+
+    /// <summary>
+    /// The solution as the IDE hands it out; its members are those of _Solution.
+    /// </summary>
+    [ComImport]
+    [Guid("26F6CC4B-7A48-4E4D-8AF5-9E960232E05F")]
+    [TypeIdentifier]
+    public interface Solution : _Solution
+    {
     }
 
     /// <summary>

@@ -142,10 +142,10 @@ namespace Talvavan.BREWMPVsPkg
                     try
                     {
                         {
-                            IVCCollection configs = vcProj.Configurations;
+                            IVCCollection configs = (IVCCollection)vcProj.Configurations;
                             // Item is 1-based in the VC project model. Only the first
                             // configuration's output extension or type decides the result.
-                            VCConfiguration config = configs.Item(1);
+                            VCConfiguration config = (VCConfiguration)configs.Item(1);
                             string configOutput = config.PrimaryOutput;
                             if (!string.IsNullOrEmpty(configOutput))
                             {
@@ -171,8 +171,8 @@ namespace Talvavan.BREWMPVsPkg
             {
                 try
                 {
-                    IVCCollection configs = vcProj.Configurations;
-                    VCConfiguration config = configs.Item(1);
+                    IVCCollection configs = (IVCCollection)vcProj.Configurations;
+                    VCConfiguration config = (VCConfiguration)configs.Item(1);
                     // Generic or unknown configuration types are what a makefile project reports,
                     // and there is no compiler/linker configuration to inspect.
                     if (config.ConfigurationType == ConfigurationTypes.typeGeneric || config.ConfigurationType == ConfigurationTypes.typeUnknown)
@@ -484,8 +484,8 @@ namespace Talvavan.BREWMPVsPkg
                 {
                     // Only projects accepted by IsBrewMPProject reach this point, and for them
                     // Object is a VCProject.
-                    VCProject vcProj = project.Object;
-                    IVCCollection projectFiles = vcProj.Files;
+                    VCProject vcProj = (VCProject)project.Object;
+                    IVCCollection projectFiles = (IVCCollection)vcProj.Files;
                     bool bFoundCif = false;
                     foreach (VCFile vcFile in projectFiles)
                     {

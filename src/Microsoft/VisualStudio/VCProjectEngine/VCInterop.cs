@@ -85,6 +85,16 @@ namespace Microsoft.VisualStudio.VCProjectEngine
     }
     
     /// <summary>
+    /// Common base of files, filters and projects; none of its members are called.
+    /// </summary>
+    [ComImport]
+    [Guid("60DDDAB8-1862-477F-8995-BB83FB33FCDA")]
+    [TypeIdentifier]
+    public interface VCProjectItem
+    {
+    }
+
+    /// <summary>
     /// Folder-like grouping inside a project. Filter holds the extension pattern, and AddFile
     /// places a file under this filter.
     /// </summary>
