@@ -66,10 +66,10 @@ namespace Talvavan.BREWMPVsPkg
         {
             try
             {
-                // For a path with no backslash, LastIndexOf returns -1 and Substring throws
+                // For a path with no separator, LastIndexOf returns -1 and Substring throws
                 // ArgumentOutOfRangeException. The catch below swallows it, which also ends the
                 // recursion at the drive root, and that directory is not created.
-                string parentDirectory = directory.Substring(0, directory.LastIndexOf("\\"));
+                string parentDirectory = directory.Substring(0, directory.LastIndexOf(Path.DirectorySeparatorChar));
 
                 if (!Directory.Exists(parentDirectory))
                     CreateDirectory(parentDirectory);
