@@ -93,14 +93,15 @@ namespace Talvavan.BREWMPVsPkg
             bool interactiveMode,
             bool okToOverwrite)
         {
-            _sSourceDirectories = sourceDirectories;
+            // the IDE runs in a process and folder of its own, so it is given full paths
+            _sSourceDirectories = sourceDirectories.ConvertAll(Path.GetFullPath);
             _dte = dte;
             _bLaunchIDEonFinish = launchIDEonFinish;
             _sPlatformVersion = platformVersion;
-            _sTargetDirectory = targetDirectory;
+            _sTargetDirectory = string.IsNullOrEmpty(targetDirectory) ? null : Path.GetFullPath(targetDirectory);
             _bCreateNewSolution = createNewSolution;
             _sSolutionFileName = solutionFileName;
-            _sSolutionFilePath = solutionFilePath;
+            _sSolutionFilePath = Path.GetFullPath(solutionFilePath);
             _sTargetName = targetName;
             _sTargetType = targetType;
             _bInteractiveMode = interactiveMode;
@@ -120,7 +121,7 @@ namespace Talvavan.BREWMPVsPkg
                 }
 
                 // the target directory may not exist yet
-                string solutionDirectory = Path.GetDirectoryName(Path.GetFullPath(_sSolutionFilePath));
+                string solutionDirectory = Path.GetDirectoryName(_sSolutionFilePath);
                 if (!Directory.Exists(solutionDirectory))
                 {
                     BrewProjectCommon.CreateDirectory(solutionDirectory);
