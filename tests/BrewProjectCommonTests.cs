@@ -34,6 +34,8 @@ namespace Talvavan.BREWMPVsPkg.Tests
             string bid = Write("app/app.bid", "#define AEECLSID_APP 0x0A0B0C0D\n");
             Assert.Equal(0x01020304u, BrewProjectCommon.GetStartupClassID(new ArrayList { bid, cif }, _sRoot, new ArrayList()));
             Assert.Equal(0x0A0B0C0Du, BrewProjectCommon.GetStartupClassID(new ArrayList { bid }, _sRoot, new ArrayList()));
+            string noComma = Write("other/other.cif", "version = 256\napplet { appletid = AEECLSID_APP }\n");
+            Assert.Equal(0u, BrewProjectCommon.GetStartupClassID(new ArrayList { noComma, bid }, _sRoot, new ArrayList()));
         }
 
         [Fact]

@@ -67,8 +67,8 @@ namespace Talvavan.BREWMPVsPkg
             try
             {
                 // For a path with no separator, LastIndexOf returns -1 and Substring throws
-                // ArgumentOutOfRangeException. The catch below swallows it, which also ends the
-                // recursion at the drive root, and that directory is not created.
+                // ArgumentOutOfRangeException. The catch below then creates that directory itself,
+                // and ends the recursion at the root, where the parent is empty.
                 string parentDirectory = directory.Substring(0, directory.LastIndexOf(Path.DirectorySeparatorChar));
 
                 if (!Directory.Exists(parentDirectory))
@@ -78,7 +78,8 @@ namespace Talvavan.BREWMPVsPkg
             }
             catch (ArgumentOutOfRangeException)
             {
-                ;
+                if (directory != "")
+                    Directory.CreateDirectory(directory);
             }
         } // end BrewProjectCommon.CreateDirectory()
 
@@ -413,15 +414,14 @@ namespace Talvavan.BREWMPVsPkg
             {
                 if (ret.Contains("/*"))
                 {
-                    Regex header_blkComm = new Regex(sCpp_BlkCom_s + @"([^(" + sCpp_BlkCom_e + @")]*?)" + sCpp_BlkCom_e, RegexOptions.Compiled);
+                    Regex header_blkComm = new Regex(sCpp_BlkCom_s + @"(.*?)" + sCpp_BlkCom_e, RegexOptions.Compiled | RegexOptions.Singleline);
                     ret = header_blkComm.Replace(ret, "");
                 }
 
                 if (ret.Contains("//"))
                 {
-                    // Line comments are handled after block comments, so a "//" left inside an
-                    // unremoved block comment is also cut off at its line end. Any other
-                    // extension, including an empty one, is returned unchanged.
+                    // Line comments are handled after block comments. Any other extension,
+                    // including an empty one, is returned unchanged.
                     Regex commLine = new Regex(sCpp_Comm + @"(.*?)\n", RegexOptions.Compiled);
                     Regex commEnd = new Regex(sCpp_Comm + @"(.*?)$", RegexOptions.Compiled);
                     ret = commLine.Replace(ret, "\n");
@@ -512,7 +512,7 @@ namespace Talvavan.BREWMPVsPkg
                         // This is a V1 project
                         foreach (VCFile vcFile in projectFiles)
                         {
-                            if (vcProj.keyword != null && vcProj.keyword.Contains("App") && vcFile.Extension.ToLower() == ".bid")
+                            if (vcProj.keyword != null && vcProj.keyword.Contains("App") && vcFile.Extension.ToLower() == ".bid" && File.Exists(vcFile.FullPath))
                             {
                                 String sFileContent = File.ReadAllText(vcFile.FullPath);
                                 if (sFileContent.Contains("#define"))
@@ -653,9 +653,8 @@ namespace Talvavan.BREWMPVsPkg
                         return classID;
                     }
 
-                    // When there is no appletid match, sClsID_Symb is empty and is passed into the
-                    // regex as an empty name.
-                    string sClsIdValue = GetSymbolValue(sFilePath, sClsID_Symb);
+                    // When there is no appletid match, sClsID_Symb is empty and no symbol is looked up.
+                    string sClsIdValue = sClsID_Symb != "" ? GetSymbolValue(sFilePath, sClsID_Symb) : "";
                     if (BrewProjectCommon.GetNumericValue(sClsIdValue, out classID))
                     {
                         return classID;
@@ -687,7 +686,7 @@ namespace Talvavan.BREWMPVsPkg
             {
                 foreach (string sFilePath in files)
                 {
-                    if (sFilePath.ToLower().EndsWith(".bid"))
+                    if (sFilePath.ToLower().EndsWith(".bid") && File.Exists(sFilePath))
                     {
                         string sFileContents = File.ReadAllText(sFilePath);
                         if (sFileContents.Contains("#define"))
