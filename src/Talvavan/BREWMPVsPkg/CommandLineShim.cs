@@ -513,6 +513,10 @@ namespace Talvavan.BREWMPVsPkg
             // Start whatever program this process represents.
             tm.Start();
 
+            // get the tm output, and drain its error text, before waiting: a full pipe blocks tm
+            tm.BeginErrorReadLine();
+            string tmOutput = tm.StandardOutput.ReadToEnd();
+
             // wait for tm to exit
             tm.WaitForExit();
 
@@ -521,11 +525,10 @@ namespace Talvavan.BREWMPVsPkg
             {
                 // A failing tm yields no simulated targets, which makes every named target count
                 // as physical.
+                tm.Dispose();
                 return new string[0];
             }
-
-            // get the tm output
-            string tmOutput = tm.StandardOutput.ReadToEnd();
+            tm.Dispose();
             string[] possibleSimDevices = new string[0];
 
             // there will be a \n on the end always
